@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: holds the sprite that would be drawn.
+namespace UnityEngine
+{
+    public class SpriteRenderer : Component
+    {
+        public Sprite sprite;
+    }
+}
