@@ -1,0 +1,11 @@
+namespace Core
+{
+    public enum TileFlag
+    {
+        None,
+        Walked,
+        ClosedDeadend,
+        Closed,
+        Hint
+    }
+}

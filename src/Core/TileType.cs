@@ -1,0 +1,11 @@
+namespace Core
+{
+    public enum TileType
+    {
+        Normal,
+        Start,
+        Finish,
+        Treasure,
+        Money
+    }
+}
