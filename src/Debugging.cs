@@ -26,7 +26,7 @@ public class Debugging : MonoBehaviour
 
     public static void SetPlayerSpeed() 
     {
-        
+        playerSpeed = game.GetPlayerMovementSpeed();
     }
 
     public static void Log(object message) 
@@ -42,8 +42,8 @@ public class Debugging : MonoBehaviour
         showLog = GUI.Toggle(new Rect(25f, 25f, 150f, 25f), showLog, "toggle debug log");
         GUI.Label(new Rect(Screen.width - 150, 25f, 150f, 25f), game.GetSeed().ToString());
 
-        // -1 is the "not set" marker. Register sets it and nothing shown changes it, so the
-        // slider, Pause and Solve controls only appear once a speed has been assigned.
+        // -1 is the "not set" marker. Register sets it and SetPlayerSpeed replaces it with the
+        // game's speed, so the slider, Pause and Solve controls only appear once a speed has been assigned.
         if (playerSpeed != -1f) 
         {
             playerSpeed = GUI.HorizontalSlider(new Rect(Screen.width - 250, 25f, 150f, 25f), playerSpeed, 0.001f, 0.3f);
@@ -71,10 +71,8 @@ public class Debugging : MonoBehaviour
         if (showLog) 
         {
             var message = string.Empty;
-            // IndexOf returns the first match, so a message that is repeated is judged by its
-            // earliest position and can drop out of the window. With 20 entries, only indexes 6 to
-            // 19 pass, which is 14 lines.
-            foreach (var m in log.Where(m => log.IndexOf(m) > log.Count - 15))
+            // The last 14 entries by position, repeated messages included.
+            foreach (var m in log.Skip(Math.Max(0, log.Count - 14)))
                 message += m + "\n";
             GUI.Label(new Rect(25f, 75f, 200f, Screen.height - 50), message);
         }

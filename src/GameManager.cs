@@ -40,6 +40,7 @@ public class GameManager : MonoBehaviour
         Initialize();
         ArrangeGameObjects();
         game.SetPlayerMovementSpeed(0.05f);
+        Debugging.SetPlayerSpeed();
         game.Start();
         ArrangePlayer();
     }
@@ -66,6 +67,7 @@ public class GameManager : MonoBehaviour
             }
             else if (game.Finished || game.Mode != GameMode.Continuous)
             {
+                Debugging.ShowScores();
                 scoreScreenTimer += Time.deltaTime;
                 if (scoreScreenTimer >= 5f)
                 {
@@ -252,6 +254,8 @@ public class GameManager : MonoBehaviour
                 break;
             case TileType.Treasure:
             case TileType.Money:
+                var treasure = Instantiate(TreasurePrefabs[tile.GetTileType() == TileType.Treasure ? 0 : 1], new Vector3(x, y), Quaternion.identity) as GameObject;
+                treasures.Add(treasure);
                 break;
         }
 
