@@ -148,8 +148,6 @@ namespace Core
             Finished = false;
             entered = new HashSet<Tile>();
             way = new Stack<Tile>();
-            playerX = start.GetLocation().X;
-            playerY = start.GetLocation().Y;
             Arrive(start);
         }
 
@@ -164,8 +162,6 @@ namespace Core
                 playerY += dy / distance * speed;
                 return;
             }
-            playerX = target.GetLocation().X;
-            playerY = target.GetLocation().Y;
             Arrive(target);
         }
 
@@ -297,8 +293,11 @@ namespace Core
             tileChanged?.Invoke(tile);
         }
 
+        // The player stands on the tile's centre.
         private void Arrive(Tile tile)
         {
+            playerX = tile.GetLocation().X;
+            playerY = tile.GetLocation().Y;
             current = tile;
             entered.Add(tile);
             foreach (var upgrade in upgrades)
