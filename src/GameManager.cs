@@ -149,9 +149,8 @@ public class GameManager : MonoBehaviour
         treasures = new List<GameObject>();
         tiles = new GameObject[0, 0];
 
-        // The camera is centred on the grid. size.X / 2 is integer division, so a width of 15
-        // gives 7 - 0.5 = 6.5.
-        Camera.main.transform.position = new Vector3(size.X / 2 - 0.5f, size.Y / 2 - 0.5f, -1f);
+        // The camera is centred on the grid, so a width of 15 gives 7.5 - 0.5 = 7.
+        Camera.main.transform.position = new Vector3(size.X / 2f - 0.5f, size.Y / 2f - 0.5f, -1f);
         var pos = Camera.main.transform.position;
         pos.z = 1f;
 
@@ -396,6 +395,7 @@ public class GameManager : MonoBehaviour
         }
 
         // Start and Finish tiles leave the side wall open so the maze can be entered and left.
+        border = null;
         if (type != TileType.Finish && type != TileType.Start)
         {
             if (x == 0)
@@ -420,8 +420,8 @@ public class GameManager : MonoBehaviour
         }
 
         // This check is independent of the one above, so a tile on the top or bottom row gets an
-        // extra edge piece. Note that border still holds the previous piece when neither branch
-        // runs, so that piece gets re-added to the list.
+        // extra edge piece.
+        border = null;
         if (y == 0)
         {
             border = Instantiate(TilePrefabs[8], new Vector3(x + offsetX, y - 1), Quaternion.identity) as GameObject;
@@ -455,7 +455,7 @@ public class GameManager : MonoBehaviour
             ArrangeGameObjects(tiles);
             // The camera is offset by +0.5 rather than -0.5 to follow the maze, which has been
             // shifted to the right.
-            Camera.main.transform.position = new Vector3(game.GetSize().X / 2 + 0.5f, game.GetSize().Y / 2 - 0.5f,
+            Camera.main.transform.position = new Vector3(game.GetSize().X / 2f + 0.5f, game.GetSize().Y / 2f - 0.5f,
                 -1f);
             timer = 0f;
             game.Start();
