@@ -159,10 +159,7 @@ public class GameManager : MonoBehaviour
         background.transform.Rotate(Vector3.right, -90f);
         background.transform.localScale = new Vector3(4f, 4f, 4f);
 
-
-        // This value is never used. The orthographic size is fixed at 5.25 instead.
-        var pixelsPerUnit = ((((float)Screen.height / 2f) * (1f / (2 * (Screen.height / 4)))));
-        Camera.main.orthographicSize = (5.25f);
+        Camera.main.orthographicSize = 5.25f;
         tileParent = new GameObject();
         tileParent.name = "Tiles";
 
@@ -349,7 +346,7 @@ public class GameManager : MonoBehaviour
     {
         // The prefab index is the number of exits. Two exits that are not opposite use prefab 0,
         // the corner, and two opposite exits use prefab 2.
-        var i = (int) directions.Count();
+        var i = directions.Count();
         if (i == 2 && !directions.Opposites())
         {
             i = 0;
